@@ -11,6 +11,7 @@ namespace Evdalix.Imaging
     public enum Model
     {
       Gray,
+      None = Gray,
       Rgb,
       YCrCb,
       Hsl,
