@@ -282,11 +282,11 @@ namespace Evdalix.Imaging
             "this.image = null. Call Picture.FromFile(name) first."));
         }
 
-        // Locks in the bitmap's own format, which FromFile and ToThumbnail make 24bpp. The loop
-        // below depends on that 3-bytes-per-pixel layout.
+        // Locks as 24bpp whatever the bitmap's own format (a Clone or a thumbnail may keep 32bpp),
+        // so GDI+ hands over the 3-bytes-per-pixel layout the loop below depends on.
         BitmapData imageData = image.LockBits(
           new Rectangle(0, 0, image.Width, image.Height),
-          ImageLockMode.ReadOnly, image.PixelFormat);
+          ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 
         IntPtr pointer = imageData.Scan0;
 
