@@ -17,6 +17,7 @@ namespace Evdalix.CBIR
     [Serializable]
     public class Cbir
     {
+        [Serializable]
         public struct CbirEntry
         {
             public string imageName;                    // With or without the path
