@@ -35,11 +35,11 @@ namespace Evdalix.Tests
         }
 
         /// <summary>
-        /// An image of one colour, saved as PNG or, for a .jpg name, as JPEG.
+        /// A 20x10 image of one colour, saved as PNG or, for a .jpg name, as JPEG.
         /// </summary>
-        public static string Solid(string name, Color color, int width = 20, int height = 10)
+        public static string Solid(string name, Color color)
         {
-            using (Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb))
+            using (Bitmap bitmap = new Bitmap(20, 10, PixelFormat.Format24bppRgb))
             {
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                     graphics.Clear(color);
