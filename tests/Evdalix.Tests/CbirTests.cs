@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 
 using Evdalix.CBIR;
 using Evdalix.Imaging;
@@ -118,6 +122,22 @@ namespace Evdalix.Tests
             Assert.Equal(cbir.CbirEntries[0].features.Features, back.CbirEntries[0].features.Features);
             Assert.Null(cbir.Deserialize(TestFiles.InFolder("missing.bin")));
             Assert.Contains("Cbir.Deserialize(" + TestFiles.InFolder("missing.bin") + ")", TestFiles.LogLines().Last());
+
+            string other = TestFiles.InFolder("other.bin");
+            using (Stream stream = File.Create(other))
+                new BinaryFormatter().Serialize(stream, new OtherType());
+            Assert.Null(cbir.Deserialize(other));
+            Assert.False(OtherType.Built);
+        }
+
+        // A type that is not in a features file; reading one must not build it.
+        [Serializable]
+        class OtherType
+        {
+            public static bool Built;
+
+            [OnDeserialized]
+            void OnDeserialized(StreamingContext context) { Built = true; }
         }
 
         [Fact]

@@ -270,6 +270,32 @@ namespace Evdalix.CBIR
 
 
         /// <summary>
+        /// Lets Deserialize build only the types that Serialize writes: this library's own, and
+        /// lists, arrays and nullables of them. A file naming any other type is refused unread.
+        /// </summary>
+        sealed class FeaturesBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !IsFeaturesType(type))
+                    throw new SerializationException(string.Format("{0} is not a type of a features file", typeName));
+                return type;
+            }
+
+            static bool IsFeaturesType(Type type)
+            {
+                if (type.IsArray)
+                    return IsFeaturesType(type.GetElementType());
+                if (type.IsGenericType)
+                    return (type.GetGenericTypeDefinition() == typeof(List<>) || type.GetGenericTypeDefinition() == typeof(Nullable<>))
+                        && IsFeaturesType(type.GetGenericArguments()[0]);
+                return type.Assembly == typeof(Cbir).Assembly;
+            }
+        }
+
+
+        /// <summary>
         /// Deserialize Cbir data (including all the images features) from file (to Cbir object)
         /// </summary>
         /// <param name="fileName"></param>
@@ -281,6 +307,7 @@ namespace Evdalix.CBIR
                 using (Stream ss = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     IFormatter formatter = new BinaryFormatter();
+                    formatter.Binder = new FeaturesBinder();
                     return (Cbir)(formatter.Deserialize(ss));
                 }
             }
