@@ -32,6 +32,7 @@ namespace Evdalix.Tests
                 Assert.Equal(string.Concat(Enumerable.Range(0, 4).Select(j => string.Format("{0,3:D} ", picture.R[i, j]))), lines[i]);
                 Assert.InRange(picture.R[i, 0] - picture.R[i, 3], -1, 1);
                 Assert.InRange(picture.R[i, 1] + picture.B[i, 1], 254, 256);
+                Assert.Equal(Math.Round(0.2989 * picture.R[i, 1] + 0.114 * picture.B[i, 1]), picture.Y[i, 1]);
             }
             Assert.True(picture.R[0, 1] > 200 && picture.R[2, 1] < 55);
         }

@@ -334,9 +334,6 @@ namespace Evdalix.Imaging
             g[i, j] = rgbValues[indxStart++];
             r[i, j] = rgbValues[indxStart++];
 
-            // grayscale intensity
-            y[i, j] = r[i, j];
-
             // if this instance is not already color, check if it is
             if (isColor == false)
             {
@@ -350,6 +347,9 @@ namespace Evdalix.Imaging
             }
           }
         }
+
+        // grayscale intensity: the weighted luma of R, G and B (equal to R for a gray image)
+        ColorSpace.RgbToGray(r, g, b, y);
 
         result = (0);
       }
