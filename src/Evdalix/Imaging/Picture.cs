@@ -179,10 +179,12 @@ namespace Evdalix.Imaging
         if (image.PixelFormat != PixelFormat.Format24bppRgb)
         {
           // GetRgb reads exactly 3 bytes per pixel, so every other format, including 32bpp and
-          // indexed ones, is converted here.
+          // indexed ones, is converted here. The bitmap read from the file is then released.
+          Bitmap original = image;
           this.image = image.Clone(
             new Rectangle(0, 0, this.image.Width, this.image.Height), 
             PixelFormat.Format24bppRgb);
+          original.Dispose();
         }
 
         this.name = name;
@@ -236,17 +238,23 @@ namespace Evdalix.Imaging
         Image.GetThumbnailImageAbort callback =
           new Image.GetThumbnailImageAbort(this.ThumbnailCallback);
 
+        // The full-size bitmap, the thumbnail and its copy are released once the 24bpp clone exists.
+        Bitmap previous = image;
         Image newImage =
           image.GetThumbnailImage(width, height, callback, IntPtr.Zero);
 
         // Width and Height keep the values set by FromFile. GetRgb sizes the channels from the
         // bitmap itself, so the channels follow the thumbnail size.
         image = new Bitmap(newImage);
+        newImage.Dispose();
 
         // convert any bitmap in 24 bbp RGB format
+        Bitmap copy = image;
         this.image = image.Clone(
           new Rectangle(0, 0, this.image.Width, this.image.Height),
           PixelFormat.Format24bppRgb);
+        copy.Dispose();
+        previous.Dispose();
 
         this.isThumbnail = true;
 
