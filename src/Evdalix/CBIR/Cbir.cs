@@ -271,7 +271,7 @@ namespace Evdalix.CBIR
 
         /// <summary>
         /// Lets Deserialize build only the types that Serialize writes: this library's own, and
-        /// lists, arrays and nullables of them. A file naming any other type is refused unread.
+        /// lists and nullables of them. A file naming any other type is refused unread.
         /// </summary>
         sealed class FeaturesBinder : SerializationBinder
         {
@@ -285,8 +285,6 @@ namespace Evdalix.CBIR
 
             static bool IsFeaturesType(Type type)
             {
-                if (type.IsArray)
-                    return IsFeaturesType(type.GetElementType());
                 if (type.IsGenericType)
                     return (type.GetGenericTypeDefinition() == typeof(List<>) || type.GetGenericTypeDefinition() == typeof(Nullable<>))
                         && IsFeaturesType(type.GetGenericArguments()[0]);
