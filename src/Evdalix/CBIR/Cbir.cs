@@ -189,7 +189,7 @@ namespace Evdalix.CBIR
 
                         // Invoke the BackgroundWorker.ProgressChanged event and report back to the main thread
 
-                        double progress = (double)100 * ((double)i / (double)files.Count);  // Progress in %
+                        double progress = 100 * ((double)i / files.Count);  // Progress in %
                         worker.ReportProgress(
                             (int)progress,
                             string.Format("({0} from {1}). Extracting: {2}", i, files.Count, files[i]));

@@ -72,7 +72,7 @@ namespace Evdalix.CBIR
       {
         for (int j = 0; j < cols; j++)
         {
-          features[k++] = (double)image.Y[i, j] / 255.0;
+          features[k++] = image.Y[i, j] / 255.0;
         }
       }
     }
@@ -100,10 +100,10 @@ namespace Evdalix.CBIR
         {
           for (int j = 0; j < cols; j++)
           {
-            if (b == 0) { features[k++] = (double)image.R[i, j] / 255.0; }
-            else if (b == 1) { features[k++] = (double)image.G[i, j] / 255.0; }
-            else if (b == 2) { features[k++] = (double)image.B[i, j] / 255.0; }
-            else if (b == 3) { features[k++] = (double)image.Y[i, j] / 255.0; }
+            if (b == 0) { features[k++] = image.R[i, j] / 255.0; }
+            else if (b == 1) { features[k++] = image.G[i, j] / 255.0; }
+            else if (b == 2) { features[k++] = image.B[i, j] / 255.0; }
+            else if (b == 3) { features[k++] = image.Y[i, j] / 255.0; }
           }
         }
       }

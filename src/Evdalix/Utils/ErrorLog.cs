@@ -35,7 +35,7 @@ namespace Evdalix.Utils
         {
           streamWriter.WriteLine(
             "{0} - {1}",
-            DateTime.Now.ToLocalTime().ToString(),
+            DateTime.Now.ToString(),
             message);
         }
       }
