@@ -387,13 +387,8 @@ namespace Evdalix.CBIR
             features.Subdivision = imageGridSubdivision;
 
             if (features.Calculate(image) < 0)
-            {
-                image = null;
                 return null;
-            }
 
-
-            image = null;
             return features;
         }
     }
