@@ -251,10 +251,10 @@ namespace Evdalix.CBIR
         {
             try
             {
-                using (Stream ss = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
+                using (Stream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
                 {
                     IFormatter formatter = new BinaryFormatter();
-                    formatter.Serialize(ss, this);      // Serialize this image
+                    formatter.Serialize(stream, this);      // Serialize this image
                 }
 
                 return 0;
@@ -302,11 +302,11 @@ namespace Evdalix.CBIR
         {
             try
             {
-                using (Stream ss = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+                using (Stream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     IFormatter formatter = new BinaryFormatter();
                     formatter.Binder = new FeaturesBinder();
-                    return (Cbir)(formatter.Deserialize(ss));
+                    return (Cbir)(formatter.Deserialize(stream));
                 }
             }
             catch (Exception e)
